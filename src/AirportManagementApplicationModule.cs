@@ -45,5 +45,9 @@ public class AirportManagementApplicationModule : AbpModule
                 mapperContext.MapperConfiguration.AddCollectionMappers();
             });
         });
+        Configure<AbpVirtualFileSystemOptions>(options =>
+        {
+            options.FileSets.AddEmbedded<AirportManagementApplicationModule>();
+        });
     }
 }

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Logging;
 using IxbeRio.AirportManagement.AirportInformation.Dtos;
-using IxbeRio.AirportManagement.Sdk;
 using IxbeRio.Ddd.Application.Contracts.Shared;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;

@@ -5,7 +5,6 @@ using System.Linq.Dynamic.Core;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using IxbeRio.AirportManagement.AirportInformation.Dtos;
-using IxbeRio.AirportManagement.Sdk;
 using IxbeRio.Ddd.Application.Contracts.Shared;
 using Volo.Abp;
 using Volo.Abp.Application.Dtos;

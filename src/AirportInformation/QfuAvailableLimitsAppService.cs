@@ -209,7 +209,7 @@ namespace IxbeRio.AirportManagement.AirportInformation
             }
 
             var qfuAvailableLimit = await _qfuAvailableLimitManager.UpdateAsync(
-            id, input.AircraftTypeIds, input.RunwayAvailableStage, input.IsEnabled, input.SpecifyAircraftTypes, input.ConcurrencyStamp).ConfigureAwait(false);
+            id, aircraftTypeIds, input.RunwayAvailableStage, input.IsEnabled, input.SpecifyAircraftTypes, input.ConcurrencyStamp).ConfigureAwait(false);
 
             return ObjectMapper.Map<QfuAvailableLimit, QfuAvailableLimitDto>(qfuAvailableLimit);
         }

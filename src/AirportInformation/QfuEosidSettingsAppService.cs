@@ -18,7 +18,6 @@ using IxbeRio.AirportManagement;
 using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;
 using ObjectsComparer;
-using Volo.Abp.Security.Encryption;
 using IxbeRio.Ddd.Application.Contracts.Shared;
 using IxbeRio.AircraftManagement.Fleet;
 using IxbeRio.AircraftManagement.Lookup;

@@ -17,7 +17,6 @@ using IxbeRio.AirportManagement.Localization;
 using IxbeRio.AirportManagement;
 using System.Linq.Expressions;
 using ObjectsComparer;
-using Volo.Abp.Security.Encryption;
 using IxbeRio.Ddd.Application.Contracts.Shared;
 
 namespace IxbeRio.AirportManagement.AirportInformation

@@ -89,7 +89,7 @@ public partial class PepAirbusAutoMapperProfile : Profile
             .Ignore(x => x.RunwayEndElevationInFeet)
             .Ignore(x => x.ThresholdElevationInFeet)
             .Ignore(x => x.ThresholdLatitude)
-            .Ignore(x => x.ThresholdLatitude)
+            .Ignore(x => x.ThresholdLongitude)
             .ForMember(dest => dest.Ident, opt =>
                 opt.MapFrom(src => src.Ident + src.PepQfuMsAccessDtoType))
             .ForMember(dest => dest.SlopeInPercent, opt =>

@@ -88,7 +88,8 @@ namespace IxbeRio.AirportManagement.EventHandlers
                     Where(x => x.CountryOrTerritory.Split("/", StringSplitOptions.RemoveEmptyEntries).
                     Select(e => e.Trim()).
                     Any(e => countryMap.ContainsKey(e))).
-                    Select(x => new FlightInformationRegion(_guidGenerator.Create(), x.IcaoIdentifier, x.Name, x.Frequency)).
+                    Select(x => new FlightInformationRegion(_guidGenerator.Create(), x.IcaoIdentifier, x.Name, x.Frequency,
+                        x.CountryOrTerritory.Split("/").Select(e => e.Trim()).Where(countryMap.ContainsKey).Select(e => countryMap[e]))).
                     ToList();
 
                 // Regions are inserted once per spreadsheet. The existing-region list is reloaded

@@ -13,6 +13,7 @@ using IxbeRio.AirportManagement.Bombardier.Caching;
 using IxbeRio.AirportManagement.Integration.Dtos;
 using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter.Intercept;
 using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter.Context;
+using AircraftTypeDto = IxbeRio.AircraftManagement.Fleet.AircraftTypeDto;
 
 namespace IxbeRio.AirportManagement.Integration
 {

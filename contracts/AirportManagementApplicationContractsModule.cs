@@ -1,0 +1,8 @@
+using Volo.Abp.Modularity;
+
+namespace IxbeRio.AirportManagement;
+
+[DependsOn(typeof(AirportManagementDomainModule))]
+public class AirportManagementApplicationContractsModule : AbpModule
+{
+}

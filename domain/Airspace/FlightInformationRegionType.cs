@@ -1,0 +1,7 @@
+namespace IxbeRio.AirportManagement.Airspace;
+
+public enum FlightInformationRegionType
+{
+    Fir,
+    Uir
+}

@@ -1,0 +1,8 @@
+namespace IxbeRio.AirportManagement.OperatingNorms;
+
+public enum AuthorizedAirportType
+{
+    Regular,
+    Alternate,
+    Special
+}

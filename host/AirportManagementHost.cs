@@ -37,8 +37,9 @@ public static class AirportManagementHost
             if (target == "event")
             {
                 var (eventName, eventJson) = Split(rest);
-                var eventData = JsonSerializer.Deserialize(eventJson, FindType(eventName, false), JsonOptions)!;
-                await serviceProvider.GetRequiredService<IDistributedEventBus>().PublishAsync(eventData);
+                var eventType = FindType(eventName, false);
+                var eventData = JsonSerializer.Deserialize(eventJson, eventType, JsonOptions)!;
+                await serviceProvider.GetRequiredService<IDistributedEventBus>().PublishAsync(eventType, eventData);
                 return "null";
             }
 

@@ -6,14 +6,10 @@ using Volo.Abp.Modularity;
 
 namespace Volo.Abp.Caching;
 
-public interface IDistributedCache<TCacheItem> : IDistributedCache<TCacheItem, string> where TCacheItem : class;
-
 public interface IDistributedCache<TCacheItem, TCacheKey> where TCacheItem : class
 {
     Task<TCacheItem?> GetAsync(TCacheKey key, bool? hideErrors = null, bool considerUow = false, CancellationToken token = default);
-    Task<TCacheItem?> GetOrAddAsync(TCacheKey key, Func<Task<TCacheItem>> factory, Func<DistributedCacheEntryOptions>? optionsFactory = null, bool? hideErrors = null, bool considerUow = false, CancellationToken token = default);
     Task SetAsync(TCacheKey key, TCacheItem value, DistributedCacheEntryOptions? options = null, bool? hideErrors = null, bool considerUow = false, CancellationToken token = default);
-    Task RemoveAsync(TCacheKey key, bool? hideErrors = null, bool considerUow = false, CancellationToken token = default);
 }
 
 public class DistributedCache<TCacheItem, TCacheKey>(IDistributedCache cache) : IDistributedCache<TCacheItem, TCacheKey> where TCacheItem : class
@@ -23,31 +19,16 @@ public class DistributedCache<TCacheItem, TCacheKey>(IDistributedCache cache) : 
     public virtual async Task<TCacheItem?> GetAsync(TCacheKey key, bool? hideErrors = null, bool considerUow = false, CancellationToken token = default)
         => await cache.GetAsync(NormalizeKey(key), token) is { } bytes ? JsonSerializer.Deserialize<TCacheItem>(bytes) : null;
 
-    public virtual async Task<TCacheItem?> GetOrAddAsync(TCacheKey key, Func<Task<TCacheItem>> factory, Func<DistributedCacheEntryOptions>? optionsFactory = null, bool? hideErrors = null, bool considerUow = false, CancellationToken token = default)
-    {
-        var item = await GetAsync(key, token: token);
-        if (item != null) return item;
-        item = await factory();
-        await SetAsync(key, item, optionsFactory?.Invoke(), token: token);
-        return item;
-    }
-
     // Without options an entry slides for 20 minutes, as ABP's global default.
     public virtual Task SetAsync(TCacheKey key, TCacheItem value, DistributedCacheEntryOptions? options = null, bool? hideErrors = null, bool considerUow = false, CancellationToken token = default)
         => cache.SetAsync(NormalizeKey(key), JsonSerializer.SerializeToUtf8Bytes(value), options ?? new DistributedCacheEntryOptions { SlidingExpiration = TimeSpan.FromMinutes(20) }, token);
-
-    public virtual Task RemoveAsync(TCacheKey key, bool? hideErrors = null, bool considerUow = false, CancellationToken token = default)
-        => cache.RemoveAsync(NormalizeKey(key), token);
 }
-
-public class DistributedCache<TCacheItem>(IDistributedCache cache) : DistributedCache<TCacheItem, string>(cache), IDistributedCache<TCacheItem> where TCacheItem : class;
 
 public class AbpCachingModule : AbpModule
 {
     public override void ConfigureServices(ServiceConfigurationContext context)
     {
         context.Services.AddDistributedMemoryCache();
-        context.Services.AddSingleton(typeof(IDistributedCache<>), typeof(DistributedCache<>));
         context.Services.AddSingleton(typeof(IDistributedCache<,>), typeof(DistributedCache<,>));
     }
 }

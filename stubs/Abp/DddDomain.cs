@@ -67,12 +67,6 @@ namespace Volo.Abp.Domain.Repositories
     {
         public static async Task<List<T>> ToListAsync<T>(this IReadOnlyRepository<T> repository, CancellationToken cancellationToken = default) where T : class, IEntity
             => (await repository.GetQueryableAsync()).ToList();
-
-        public static async Task<int> CountAsync<T>(this IReadOnlyRepository<T> repository, Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default) where T : class, IEntity
-            => (await repository.GetQueryableAsync()).Count(predicate);
-
-        public static async Task<bool> AnyAsync<T>(this IReadOnlyRepository<T> repository, Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default) where T : class, IEntity
-            => (await repository.GetQueryableAsync()).Any(predicate);
     }
 }
 
@@ -92,21 +86,11 @@ namespace Volo.Abp.Linq
     public interface IAsyncQueryableExecuter
     {
         Task<List<T>> ToListAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
-        Task<T?> FirstOrDefaultAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
-        Task<T?> FirstOrDefaultAsync<T>(IQueryable<T> queryable, Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default);
-        Task<int> CountAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
-        Task<long> LongCountAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
-        Task<bool> AnyAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default);
     }
 
     public class AsyncQueryableExecuter : IAsyncQueryableExecuter, ISingletonDependency
     {
         public Task<List<T>> ToListAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default) => Task.FromResult(queryable.ToList());
-        public Task<T?> FirstOrDefaultAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default) => Task.FromResult(queryable.FirstOrDefault());
-        public Task<T?> FirstOrDefaultAsync<T>(IQueryable<T> queryable, Expression<Func<T, bool>> predicate, CancellationToken cancellationToken = default) => Task.FromResult(queryable.FirstOrDefault(predicate));
-        public Task<int> CountAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default) => Task.FromResult(queryable.Count());
-        public Task<long> LongCountAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default) => Task.FromResult(queryable.LongCount());
-        public Task<bool> AnyAsync<T>(IQueryable<T> queryable, CancellationToken cancellationToken = default) => Task.FromResult(queryable.Any());
     }
 }
 
@@ -116,7 +100,6 @@ namespace Volo.Abp.Uow
     public interface IUnitOfWork
     {
         Task SaveChangesAsync(CancellationToken cancellationToken = default);
-        Task CompleteAsync(CancellationToken cancellationToken = default);
     }
 
     public interface IUnitOfWorkManager { IUnitOfWork? Current { get; } }
@@ -124,7 +107,6 @@ namespace Volo.Abp.Uow
     public class UnitOfWork : IUnitOfWork
     {
         public Task SaveChangesAsync(CancellationToken cancellationToken = default) => Task.CompletedTask;
-        public Task CompleteAsync(CancellationToken cancellationToken = default) => Task.CompletedTask;
     }
 
     public class UnitOfWorkManager : IUnitOfWorkManager, ISingletonDependency

@@ -52,7 +52,5 @@ namespace Microsoft.Extensions.FileProviders
             await using var stream = fileInfo.CreateReadStream();
             return await stream.GetAllBytesAsync();
         }
-
-        public static async Task<string> ReadAsStringAsync(this IFileInfo fileInfo) => System.Text.Encoding.UTF8.GetString(await fileInfo.ReadBytesAsync());
     }
 }

@@ -143,7 +143,7 @@ public class AirbusAirportLibraryTests : AirportManagementTestBase
                 (airport["AirportCode"], airport["Name"]) = (7, "Roissy");
                 break;
             case "mixed pavements":
-                Row(tables["PepQfu"], 3)["RunwayPavement"] = "Grass";
+                (airport["Name"], Row(tables["PepQfu"], 3)["RunwayPavement"]) = ("Partial", "Grass");
                 break;
             case "missing table":
                 tables.Remove("PepRunway");

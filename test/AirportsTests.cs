@@ -106,13 +106,14 @@ public class AirportsTests : AirportManagementTestBase
     }
 
     [Fact]
-    public async Task Hierarchical_save_refuses_a_new_direction_without_type()
+    public async Task Hierarchical_save_refuses_a_new_direction_without_type_and_keeps_nothing_of_it()
     {
+        var before = $"{await Count<Airport>()} {await CountsAsync()}";
         await Assert.ThrowsAsync<InvalidOperationException>(() => Airports.SaveWithHierarchicalDataAsync(new()
         {
             Name = "Beijing Capital", IcaoIdentifier = "ZBAA", Runways = [Rwy("01/19", RunwayPavement.Concrete, Dir("01", 10, type: null))]
         }));
-        Assert.Equal(0, await Count<Qfu>());
+        Assert.Equal(before, $"{await Count<Airport>()} {await CountsAsync()}");
     }
 
     [Fact]

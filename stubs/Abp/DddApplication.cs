@@ -21,7 +21,7 @@ namespace Volo.Abp.Application.Services
 {
     public interface IApplicationService : IRemoteService;
 
-    public abstract class ApplicationService : IApplicationService, ITransientDependency
+    public abstract class ApplicationService : IApplicationService, IUnitOfWorkEnabled, ITransientDependency
     {
         public IAbpLazyServiceProvider LazyServiceProvider { get; set; } = default!;
 

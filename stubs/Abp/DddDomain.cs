@@ -1,12 +1,16 @@
-// Stand-in for Volo.Abp.Ddd.Domain, Volo.Abp.Guids and Volo.Abp.Uow (ABP): repository contracts, DomainService, GUID generator, async queryable executer, unit of work.
+// Stand-in for Volo.Abp.Ddd.Domain, Volo.Abp.Guids and Volo.Abp.Uow (ABP): repository contracts, DomainService, GUID generator, async queryable executer,
+// unit of work (the interceptor around the methods of IUnitOfWorkEnabled services, which puts the in-memory store back when the outermost call throws).
 using System.Linq.Expressions;
+using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Entities;
 using Volo.Abp.EventBus;
 using Volo.Abp.Guids;
 using Volo.Abp.Caching;
 using Volo.Abp.Data;
+using Volo.Abp.DynamicProxy;
 using Volo.Abp.Linq;
+using Volo.Abp.MemoryDb;
 using Volo.Abp.Modularity;
 using Volo.Abp.Uow;
 
@@ -96,7 +100,7 @@ namespace Volo.Abp.Linq
 
 namespace Volo.Abp.Uow
 {
-    // The in-memory store writes at once, so a unit of work has nothing left to save.
+    // The in-memory store writes at once, so a unit of work has nothing left to save; a refused call's writes are undone by the interceptor.
     public interface IUnitOfWork
     {
         Task SaveChangesAsync(CancellationToken cancellationToken = default);
@@ -114,5 +118,47 @@ namespace Volo.Abp.Uow
         public IUnitOfWork? Current { get; } = new UnitOfWork();
     }
 
-    public class AbpUnitOfWorkModule : AbpModule;
+    public interface IUnitOfWorkEnabled;
+
+    // The outermost intercepted call begins the unit of work and an inner call joins it; when the outermost call throws,
+    // the store is put back as it was when that call began and the exception goes on.
+    public class UnitOfWorkInterceptor(IMemoryDatabase database) : AbpInterceptor, ITransientDependency
+    {
+        private static readonly AsyncLocal<bool> Began = new();
+
+        public override async Task InterceptAsync(IAbpMethodInvocation invocation)
+        {
+            if (Began.Value)
+            {
+                await invocation.ProceedAsync();
+                return;
+            }
+            var restore = database.Snapshot();
+            Began.Value = true;
+            try
+            {
+                await invocation.ProceedAsync();
+            }
+            catch
+            {
+                restore();
+                throw;
+            }
+            finally
+            {
+                Began.Value = false;
+            }
+        }
+    }
+
+    public class AbpUnitOfWorkModule : AbpModule
+    {
+        public override void PreConfigureServices(ServiceConfigurationContext context)
+        {
+            context.Services.OnRegistered(c =>
+            {
+                if (typeof(IUnitOfWorkEnabled).IsAssignableFrom(c.ImplementationType)) c.Interceptors.TryAdd<UnitOfWorkInterceptor>();
+            });
+        }
+    }
 }

@@ -21,6 +21,7 @@ namespace Volo.Abp.MemoryDb
     {
         object SyncRoot { get; }
         List<TEntity> Collection<TEntity>() where TEntity : class;
+        Action Snapshot();
     }
 
     public class MemoryDatabase : IMemoryDatabase, ISingletonDependency
@@ -34,6 +35,28 @@ namespace Volo.Abp.MemoryDb
             {
                 if (!_collections.TryGetValue(typeof(TEntity), out var c)) _collections[typeof(TEntity)] = c = new List<TEntity>();
                 return (List<TEntity>)c;
+            }
+        }
+
+        // Keeps each collection's entities as they are now; the returned action puts them back. A stored entity is replaced
+        // on every write, never changed in place, so the lists are enough.
+        public Action Snapshot()
+        {
+            lock (SyncRoot)
+            {
+                var saved = _collections.ToDictionary(p => p.Key, p => ((IList)p.Value).Cast<object>().ToArray());
+                return () =>
+                {
+                    lock (SyncRoot)
+                    {
+                        foreach (var (type, c) in _collections)
+                        {
+                            var list = (IList)c;
+                            list.Clear();
+                            foreach (var e in saved.GetValueOrDefault(type, [])) list.Add(e);
+                        }
+                    }
+                };
             }
         }
     }

@@ -121,7 +121,8 @@ namespace Volo.Abp.Uow
     public interface IUnitOfWorkEnabled;
 
     // The outermost intercepted call begins the unit of work and an inner call joins it; when the outermost call throws,
-    // the store is put back as it was when that call began and the exception goes on.
+    // the store is put back as it was when that call began and the exception goes on. Began, set in this async method,
+    // goes back to false for the caller when the method returns.
     public class UnitOfWorkInterceptor(IMemoryDatabase database) : AbpInterceptor, ITransientDependency
     {
         private static readonly AsyncLocal<bool> Began = new();
@@ -143,10 +144,6 @@ namespace Volo.Abp.Uow
             {
                 restore();
                 throw;
-            }
-            finally
-            {
-                Began.Value = false;
             }
         }
     }

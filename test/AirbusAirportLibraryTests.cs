@@ -97,6 +97,9 @@ public class AirbusAirportLibraryTests : AirportManagementTestBase
         Row(tables["PepRunway"], 2)["MagneticHeading"] = 95;
         Row(tables["PepQfu"], 3)["ToraInMeters"] = 4300;
         Row(tables["PepQfu"], 3)["GaGradient"] = 3.5;
+        // 09L becomes an engine-out departure with its own minimum acceleration height and threshold.
+        (Row(tables["PepQfu"], 3)["Ident"], Row(tables["PepQfu"], 3)["MinEoAccHeightInMeters"]) = ("A-EOSID", 800);
+        (Row(tables["PepQfu"], 3)["ThresholdLatitude"], Row(tables["PepQfu"], 3)["ThresholdLongitude"]) = (49003600, 2330000);
         foreach (var code in new[] { 3, 4 })
         {
             Row(tables["PepQfu"], code)["RunwayPavement"] = "Grass";
@@ -116,14 +119,15 @@ public class AirbusAirportLibraryTests : AirportManagementTestBase
         var qfu3 = (await Get<IQfusAppService>().GetListAsync(new GetQfusInput { MaxResultCount = 100 })).Items.Single(x => x.Qfu.QfuCode == 3).Qfu;
         Assert.Equal(
         [
-            "LFPG 2 Roissy | 2 09L/27R 4300 45 95 Grass | 3 09L 95 Normal 4300 ",
+            $"LFPG 2 Roissy | 2 09L/27R 4300 45 95 Grass | 3 09L 95 {QfuType.EOSID} 4300 ",
             "LFPG 2 Roissy | 2 09L/27R 4300 45 95 Grass | 4 27R 275 Redeclared 3900 400",
             $"obstacle 9 3 700.00 {500 - qfu3.RunwayEndElevationInFeet:F2} 868.24"
         ], snapshot);
         Assert.Equal(lfpg, qfu3.AirportId);
+        Assert.Equal(("A-EOSID", 49.01, 2.55), (qfu3.Ident, Math.Round(qfu3.ThresholdLatitude!.Value, 6), Math.Round(qfu3.ThresholdLongitude!.Value, 6)));
         Assert.Equal(1, (await Get<IRunwaysAppService>().GetListAsync(new GetRunwaysInput())).TotalCount);
         var airbus = await Get<IReadonlyAirportInformationAppService>().GetAirbusQfusAsync(qfu3.RunwayId);
-        Assert.Equal([3.5, null], airbus.OrderBy(x => x.RunwayIdentifier).Select(x => x.GaGradientInPercent));
+        Assert.Equal([(3.5, 800), (null, null)], airbus.OrderBy(x => x.RunwayIdentifier).Select(x => (x.GaGradientInPercent, x.MinEoAccHeightInFeet)));
     }
 
     [Theory]

@@ -298,11 +298,11 @@ public class AirbusAirportLibraryAppService : AirportManagementAppService, IAirb
 
                 var qfuRefCode = pepQfuToRefCodeLookup[entity.QfuCode];
                 entity.RunwayIdentifier = qfuReferenceLookup[qfuRefCode];
-                // Ghost QFUs, and QFUs without an ident, keep their type. Otherwise a TORA equal
-                // to the runway length means a normal QFU with the ident and shift cleared. Any
-                // other TORA gives a redeclared QFU whose takeoff shift is runway length minus
-                // TORA; for example 3000 and 2700 give a shift of 300.
-                if (entity.QfuType != QfuType.Ghost &&
+                // Ghost and departure-only QFUs, and QFUs without an ident, keep their type.
+                // Otherwise a TORA equal to the runway length means a normal QFU with the ident and
+                // shift cleared. Any other TORA gives a redeclared QFU whose takeoff shift is runway
+                // length minus TORA; for example 3000 and 2700 give a shift of 300.
+                if (entity.QfuType != QfuType.Ghost && entity.QfuType != QfuType.DepatureOnly &&
                     !entity.Ident.IsNullOrWhiteSpace())
                 {
                     if (entity.ToraInMeters == runway.LengthInMeters)
@@ -350,7 +350,7 @@ public class AirbusAirportLibraryAppService : AirportManagementAppService, IAirb
                     ? runway.MagneticBearing
                     : (runway.MagneticBearing == 180 ? 360 : (runway.MagneticBearing + 180) % 360).To<short>();
 
-                if (entity.QfuType != QfuType.Ghost &&
+                if (entity.QfuType != QfuType.Ghost && entity.QfuType != QfuType.DepatureOnly &&
                     !entity.Ident.IsNullOrWhiteSpace())
                 {
                     if (entity.ToraInMeters == runway.LengthInMeters)

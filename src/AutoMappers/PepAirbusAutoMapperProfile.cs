@@ -176,12 +176,11 @@ public partial class PepAirbusAutoMapperProfile : Profile
             .ForMember(des => des.Id, opt => opt.MapFrom(src => src.Id))
             .ForMember(des => des.StateId, opt => opt.MapFrom(src => src.Code))
             .ReverseMap();
-        // CityId carries the city name, and StateChId takes the city's own Id rather than its
-        // country's Id.
+        // CityId carries the city name, and StateChId takes the Id of the city's country.
         NormalMapping<CityCommonDto, PepCityMsAccessDto>()
             .ForMember(des => des.Id, opt => opt.MapFrom(src => src.Id))
             .ForMember(des => des.CityId, opt => opt.MapFrom(src => src.Name))
-            .ForMember(des => des.StateChId, opt => opt.MapFrom(src => src.Id))
+            .ForMember(des => des.StateChId, opt => opt.MapFrom(src => src.CountryId))
             .ReverseMap();
         #endregion
 
@@ -214,12 +213,11 @@ public partial class PepAirbusAutoMapperProfile : Profile
                     : 0))
             .ReverseMap();
 
-        // Strips "Runway" from the name. A name of 3 or fewer characters gets a leading zero, so
-        // "Runway5" is stored as "05". Names longer than 3 characters keep their remaining digits
-        // unchanged.
+        // Strips "Runway" from the name. A single character left gets a leading zero, so
+        // "Runway5" is stored as "05". Longer numbers are kept unchanged.
         CreateMap<Runway, PepRunwayMsAccessDto>(MemberList.Source)
             .ForMember(src => src.AirportId, opt => opt.MapFrom(des => des.AirportId))
-            .ForMember(src => src.Number, opt => opt.MapFrom(src => src.Name.Length > 3
+            .ForMember(src => src.Number, opt => opt.MapFrom(src => src.Name.Replace("Runway", string.Empty).Length > 1
                 ? src.Name.Replace("Runway", string.Empty)
                 : $"0{src.Name.Replace("Runway", string.Empty)}"))
             .ForMember(src => src.LastModificationTime,
@@ -229,9 +227,9 @@ public partial class PepAirbusAutoMapperProfile : Profile
             .ReverseMap();
 
         // IncludeMembers lets members of TH flatten onto the DTO. Null latitude or longitude
-        // becomes 0. Altitude and Gradient go through decimal.Parse, and a null or unparseable
-        // value throws. A TH.EngineOut value of "AEO" maps to 0; any other value must parse as a
-        // number.
+        // becomes 0. Altitude and Gradient go through decimal.Parse: a null value stays null, an
+        // empty Gradient gives 0, and unparseable text throws. A TH.EngineOut value of "AEO" maps
+        // to 0; any other value must parse as a number.
         CreateMap<Qfu, PepQfuMsAccessDto>(MemberList.Source)
             .IncludeMembers(src => src.TH)
             .ForMember(src => src.Surface, opt => opt.MapFrom(des => GetRunwaySurface(des.Surface)))
@@ -248,7 +246,7 @@ public partial class PepAirbusAutoMapperProfile : Profile
                 opt => opt.MapFrom(src => src.Latitude != null ? src.Latitude.FromString<Dms>().ToLatLonInt() : 0))
             .ForMember(src => src.Longitude,
                 opt => opt.MapFrom(src => src.Longitude != null ? src.Longitude.FromString<Dms>().ToLatLonInt() : 0))
-            .ForMember(src => src.ThreshElev, opt => opt.MapFrom(src => decimal.Parse(src.Altitude)))
+            .ForMember(src => src.ThreshElev, opt => opt.MapFrom(src => src.Altitude != null ? decimal.Parse(src.Altitude) : (decimal?)null))
             .ForMember(src => src.Gradient, opt => opt.MapFrom(src => src.Gradient == string.Empty ? 0 : decimal.Parse(src.Gradient)))
             .ForMember(src => src.Tora, opt => opt.MapFrom(src => src.Tora))
             .ForMember(src => src.Toda, opt => opt.MapFrom(src => src.Toda))
@@ -258,7 +256,7 @@ public partial class PepAirbusAutoMapperProfile : Profile
             .ForMember(src => src.Thr_Longitude,
                 opt => opt.MapFrom(src => src.Thr_Longitude.FromString<Dms>().ToLatLonInt()))
             .ForMember(src => src.Thr_Latitude, opt => opt.MapFrom(src => src.Thr_Latitude.FromString<Dms>().ToLatLonInt()))
-            .ForMember(src => src.Gradient, opt => opt.MapFrom(src => decimal.Parse(src.Gradient)))
+            .ForMember(src => src.Gradient, opt => opt.MapFrom(src => src.Gradient == null ? (decimal?)null : src.Gradient == string.Empty ? 0 : decimal.Parse(src.Gradient)))
             .ForMember(src => src.Isa, opt => opt.MapFrom(src => src.TH.Isa))
             .ForMember(src => src.Qfe, opt => opt.MapFrom(src => (int)src.TH.Qfe))
             .ForMember(src => src.MagVar, opt => opt.MapFrom(src => src.TH.Magvar.FromString<Dms>().ToMagVarInt()))

@@ -127,13 +127,17 @@ public partial class PepAirbusAutoMapperProfile : Profile
                     dest.EntryAngle =
                         PepEntryAngleMsAccessDto.EntryAngleMap[src.EntryAngle!.Value];
 
+                // Threshold coordinates are ignored above so that they are converted here from the
+                // integer format, as the airport's are. A null value stays null.
+                dest.ThresholdLatitude = src.ThresholdLatitude?.FromLatLonInt().DecimalDegrees;
+                dest.ThresholdLongitude = src.ThresholdLongitude?.FromLatLonInt().DecimalDegrees;
+
                 // Ident here is the source Ident with PepQfuMsAccessDtoType appended. Any result
-                // containing "-EOSID" marks the direction as departure only. The Ident is then
-                // replaced by the bare "-EOSID" text, so the prefix is dropped.
+                // containing "-EOSID" marks the direction as departure only, and the Ident is kept
+                // whole, so several such directions stay apart.
                 if (!string.IsNullOrWhiteSpace(dest.Ident) && dest.Ident.Contains("-EOSID"))
                 {
                     dest.QfuType = AirportInformation.QfuType.DepatureOnly;
-                    dest.Ident = "-EOSID";
                 }
             });
         //AirbusQfu
@@ -148,7 +152,7 @@ public partial class PepAirbusAutoMapperProfile : Profile
             .Ignore(x => x.AirportId)
             .Ignore(x => x.EnableAecgComputation)
             .ForMember(dest => dest.MinEoAccHeightInFeet, opt =>
-                opt.MapFrom(src => src.AccelerationHeightInMeters))
+                opt.MapFrom(src => src.MinEoAccHeightInMeters))
             .ForMember(dest => dest.TransitionAltitudeInFeet, opt =>
                 opt.MapFrom(src => src.TransitionAltitudeInMeters))
             .ForMember(dest => dest.EnableAecgComputation,

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Authorization;
 using Volo.Abp.Application.Dtos;
 using System.Collections.Generic;
 using System.Linq;
-using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
 using static IxbeRio.AirportManagement.Permissions.AirportManagementPermissions;
 using Volo.Abp.Domain.Repositories;

@@ -50,8 +50,7 @@ namespace IxbeRio.AirportManagement.Airspace
         {
             // Country lookup is handed on to the administrative-division service with the request
             // unchanged.
-            var result = await AdministrativeDivisionLookupAppService.GetCountryLookupAsync(input);
-            return result;
+            return await AdministrativeDivisionLookupAppService.GetCountryLookupAsync(input);
         }
 
         [Authorize("AirportManagement.FlightInformationRegions.Delete")]

@@ -77,7 +77,7 @@ public partial class PepAirbusAutoMapperProfile : Profile
             });
 
         //Qfu
-        var pepQfuMsAccessDto2DomainQfuMap = CreateMap<PepQfuMsAccessDto, AirportInformation.Qfu>()
+        CreateMap<PepQfuMsAccessDto, AirportInformation.Qfu>()
             .IgnoreFullAuditedObjectProperties()
             .Ignore(x => x.ExtraProperties)
             .Ignore(x => x.ConcurrencyStamp)
@@ -141,7 +141,7 @@ public partial class PepAirbusAutoMapperProfile : Profile
                 }
             });
         //AirbusQfu
-        var pepQfuMsAccessDto2DomainAirbusQfu = CreateMap<PepQfuMsAccessDto, Airbus.AirbusQfu>()
+        CreateMap<PepQfuMsAccessDto, Airbus.AirbusQfu>()
             .IgnoreFullAuditedObjectProperties()
             .Ignore(x => x.ExtraProperties)
             .Ignore(x => x.ConcurrencyStamp)
@@ -187,8 +187,7 @@ public partial class PepAirbusAutoMapperProfile : Profile
 
         // Obstacle keys (QFU, runway, airport, obstacle type) are ignored on import, so the caller
         // must link the obstacle to its owners after mapping.
-        var pepObstaclesMsAccessDto2DomainObstacle =
-            CreateMap<PepObstaclesMsAccessDto, AirportInformation.Obstacle>()
+        CreateMap<PepObstaclesMsAccessDto, AirportInformation.Obstacle>()
                 .IgnoreFullAuditedObjectProperties()
                 .Ignore(x => x.ExtraProperties)
                 .Ignore(x => x.ConcurrencyStamp)
@@ -353,7 +352,7 @@ public partial class PepAirbusAutoMapperProfile : Profile
         // This map fills only runway-level data, which here means RunwayPavement. Every other
         // field is ignored, so it can be applied onto a DTO already produced by the Qfu and
         // AirbusQfu maps without overwriting their values.
-        var domainRunway2PepQfuDtoMap = CreateMap<AirportInformation.Runway,
+        CreateMap<AirportInformation.Runway,
                 PepQfuMsAccessDto>()
             .Ignore(x => x.EntryAngle)
             .Ignore(x => x.ThresholdLatitude)
@@ -414,7 +413,7 @@ public partial class PepAirbusAutoMapperProfile : Profile
         // ClimbSpeedLimitStatus is derived, not copied. It is true only when both the initial
         // climb speed and the speed limit altitude are present. IsFlightLevelConversion is always
         // written as false.
-        var domainAirbusQfu2PepQfuDtoMap = CreateMap<Airbus.AirbusQfu, PepQfuMsAccessDto>()
+        CreateMap<Airbus.AirbusQfu, PepQfuMsAccessDto>()
             .Ignore(x => x.QfuCode)
             .Ignore(x => x.Ident)
             .Ignore(x => x.ToraInMeters)

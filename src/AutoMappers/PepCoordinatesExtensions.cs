@@ -35,7 +35,7 @@ internal static class PepCoordinatesExtensions
         int absValue = Math.Abs(value);
         int latDegrees = absValue / 1000000;
         int remainder = absValue % 1000000;
-        int latMinutes = (int)remainder / 10000;
+        int latMinutes = remainder / 10000;
         // The remainder holds seconds times 100. For example, 31140550 gives 5.5 seconds.
         double remainderLat = remainder % 10000;
         double latSeconds = remainderLat * 0.01;
@@ -66,7 +66,7 @@ internal static class PepCoordinatesExtensions
         int absValue = Math.Abs(value);
         int degrees = absValue / 10000;
         int remainder = absValue % 10000;
-        int minutes = (int)remainder / 100;
+        int minutes = remainder / 100;
         int seconds = remainder % 100;
         return new Dms(Math.Sign(value), degrees, minutes, seconds);
     }

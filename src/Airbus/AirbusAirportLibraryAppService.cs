@@ -62,7 +62,7 @@ public class AirbusAirportLibraryAppService : AirportManagementAppService, IAirb
                 // runways and QFUs are linked to airports through that code.
                 if (entity.AirportCode != import.AirportCode)
                 {
-                    throw new BusinessException("AirportManagement:010007");
+                    throw new BusinessException(AirportManagementDomainErrorCodes.AirportCodeChanged);
                 }
             }).ConfigureAwait(false);
         // The order matters: airports first, then runways and QFUs that resolve airports by code,
@@ -255,7 +255,7 @@ public class AirbusAirportLibraryAppService : AirportManagementAppService, IAirb
                     .ToList();
                 if (runwayPavements.Count > 1)
                 {
-                    throw new BusinessException("AirportManagement:010006")
+                    throw new BusinessException(AirportManagementDomainErrorCodes.MixedRunwayPavements)
                         .WithData("qfuCodes", runwayCodes.JoinAsString(","));
                 }
 

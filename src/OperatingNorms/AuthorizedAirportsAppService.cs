@@ -47,9 +47,9 @@ public class AuthorizedAirportsAppService : AirportManagementAppService, IAuthor
         // full number of matches.
         var totalCount = await _authorizedAirportRepository.GetCountAsync(input.FilterText, input.AuthorizedAirportType, input.SpecifyAircraftTypes, input.AirportId, input.AircraftTypeId);
         var items = await _authorizedAirportRepository.GetListWithNavigationPropertiesAsync(input.FilterText, input.AuthorizedAirportType, input.SpecifyAircraftTypes, input.AirportId, input.AircraftTypeId, input.Sorting, input.MaxResultCount, input.SkipCount);
-        var entities = ObjectMapper.Map<List<AuthorizedAirportWithNavigationProperties>, List<AuthorizedAirportWithNavigationPropertiesDto>>(items);
+        var itemDtos = ObjectMapper.Map<List<AuthorizedAirportWithNavigationProperties>, List<AuthorizedAirportWithNavigationPropertiesDto>>(items);
 
-        foreach (var authorizedAirport in entities)
+        foreach (var authorizedAirport in itemDtos)
         {
             var aircraftTypeIds = authorizedAirport.AircraftTypes.Select(x => x.Id).ToList();
             // Ids that are absent from the fetched aircraft-type list are dropped here, so a row
@@ -60,7 +60,7 @@ public class AuthorizedAirportsAppService : AirportManagementAppService, IAuthor
         return new PagedResultDto<AuthorizedAirportWithNavigationPropertiesDto>
         {
             TotalCount = totalCount,
-            Items = entities
+            Items = itemDtos
         };
     }
 
